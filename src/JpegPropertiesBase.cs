@@ -58,8 +58,9 @@ namespace JpegProp
 
             try
             {
-                // The value is decoded as UTF-16 little-endian.
-                this.pDesc = System.Text.Encoding.Unicode.GetString(imgProxy.GetPropertyItem(0x010E).Value);
+                // Text is decoded as UTF-8, which SetPropertyValue writes and which reads ASCII tags;
+                // only the Windows keywords tag holds UTF-16 little-endian.
+                this.pDesc = System.Text.Encoding.UTF8.GetString(imgProxy.GetPropertyItem(0x010E).Value);
             }
             catch { }
 
@@ -71,26 +72,27 @@ namespace JpegProp
 
             try
             {
-                this.pTitle = System.Text.Encoding.Unicode.GetString(imgProxy.GetPropertyItem(0x0320).Value);
+                this.pTitle = System.Text.Encoding.UTF8.GetString(imgProxy.GetPropertyItem(0x0320).Value);
             }
             catch { }
 
             try
             {
-                this.pCopyright = System.Text.Encoding.Unicode.GetString(imgProxy.GetPropertyItem(0x503B).Value);
+                this.pCopyright = System.Text.Encoding.UTF8.GetString(imgProxy.GetPropertyItem(0x503B).Value);
             }
             catch { }
 
             try
             {
-                this.pComment = System.Text.Encoding.Unicode.GetString(imgProxy.GetPropertyItem(0x9286).Value);
+                this.pComment = System.Text.Encoding.UTF8.GetString(imgProxy.GetPropertyItem(0x9286).Value);
             }
             catch { }
 
             try
             {
-                // Author and camera model are read as ASCII, so any non-ASCII bytes become '?'.
-                this.pAuthor = System.Text.Encoding.ASCII.GetString(imgProxy.GetPropertyItem(0x013B).Value);
+                // The author is UTF-8 as above; the camera model is read as ASCII, so any non-ASCII
+                // bytes become '?'.
+                this.pAuthor = System.Text.Encoding.UTF8.GetString(imgProxy.GetPropertyItem(0x013B).Value);
             }
             catch { }
 
@@ -98,9 +100,9 @@ namespace JpegProp
 
             try
             {
-                // EXIF dates are ASCII "yyyy:MM:dd HH:mm:ss" ending in NUL, which must be trimmed
-                // or ParseExact fails.
-                this.pOriginDateTime = DateTime.ParseExact(System.Text.Encoding.ASCII.GetString(imgProxy.GetPropertyItem(0x0132).Value).TrimEnd(new char[] { '\0' }), "yyyy:MM:dd HH:mm:ss", null);
+                // The shooting date is tag 0x9003, DateTimeOriginal. EXIF dates are ASCII
+                // "yyyy:MM:dd HH:mm:ss" ending in NUL, which must be trimmed or ParseExact fails.
+                this.pOriginDateTime = DateTime.ParseExact(System.Text.Encoding.ASCII.GetString(imgProxy.GetPropertyItem(0x9003).Value).TrimEnd(new char[] { '\0' }), "yyyy:MM:dd HH:mm:ss", null);
             }
             catch { }
 
@@ -120,7 +122,7 @@ namespace JpegProp
 
             try
             {
-                this.pAperture = PropertyToDouble(imgProxy.GetPropertyItem(0x9202).Value).ToString("G");
+                this.pAperture = PropertyToDouble(imgProxy.GetPropertyItem(0x829D).Value).ToString("G");
             }
             catch { }
 
@@ -132,7 +134,7 @@ namespace JpegProp
 
             try
             {
-                propItem = imgProxy.GetPropertyItem(0x9201);
+                propItem = imgProxy.GetPropertyItem(0x829A);
                 // This tag is read as a signed rational, unlike the unsigned reads above.
                 this.pExposureTime = ToRational(propItem.Value).ToString("G");
             }
@@ -140,13 +142,18 @@ namespace JpegProp
 
             try
             {
-                this.pGPSLatitude = (float)PropertyToDouble(imgProxy.GetPropertyItem(0x0002).Value);
+                // Degrees, minutes and seconds are three rationals; south and west are negative.
+                propItem = imgProxy.GetPropertyItem(0x0002);
+                this.pGPSLatitude = (float)(PropertyToDouble(propItem.Value) + PropertyToDouble(propItem.Value.Skip(8).ToArray()) / 60 + PropertyToDouble(propItem.Value.Skip(16).ToArray()) / 3600);
+                if (imgProxy.GetPropertyItem(0x0001).Value[0] == 'S') this.pGPSLatitude = -this.pGPSLatitude;
             }
             catch { }
 
             try
             {
-                this.pGPSLongitude = (float)PropertyToDouble(imgProxy.GetPropertyItem(0x0004).Value);
+                propItem = imgProxy.GetPropertyItem(0x0004);
+                this.pGPSLongitude = (float)(PropertyToDouble(propItem.Value) + PropertyToDouble(propItem.Value.Skip(8).ToArray()) / 60 + PropertyToDouble(propItem.Value.Skip(16).ToArray()) / 3600);
+                if (imgProxy.GetPropertyItem(0x0003).Value[0] == 'W') this.pGPSLongitude = -this.pGPSLongitude;
             }
             catch { }
             // Disposing releases the file lock GDI+ holds for an image opened with Image.FromFile,
@@ -156,10 +163,10 @@ namespace JpegProp
 
         System.Drawing.Imaging.PropertyItem SetPropertyValue(System.Drawing.Imaging.PropertyItem item, string str)
         {
-            // Type 7 is the EXIF "undefined" byte type, so the UTF-8 bytes are stored as they are,
-            // and Len must equal the new array length.
+            // Type 7 is the EXIF "undefined" byte type, so the UTF-8 bytes (UTF-16 for the Windows
+            // keywords tag) are stored as they are, and Len must equal the new array length.
             item.Type = 0x07;
-            item.Value = System.Text.Encoding.UTF8.GetBytes(str);
+            item.Value = (item.Id == 0x9C9E ? System.Text.Encoding.Unicode : System.Text.Encoding.UTF8).GetBytes(str);
             item.Len = item.Value.Length;
             return item;
         }
@@ -173,9 +180,10 @@ namespace JpegProp
             // because GDI+ cannot save over a file that an open Image still locks.
             System.Drawing.Image img = System.Drawing.Image.FromFile(pFileName);
             imgProxy = new Bitmap(img);
-            // The property items are taken from the original image, not from the copy, and are
-            // reused as templates for the items written below.
+            // The property items are taken from the original image, copied onto the copy, which
+            // has none, and reused as templates for the items written below.
             System.Drawing.Imaging.PropertyItem[] propItems = img.PropertyItems;
+            foreach (System.Drawing.Imaging.PropertyItem item in propItems) imgProxy.SetPropertyItem(item);
             img.Dispose();
             System.Drawing.Imaging.PropertyItem propItem;
 
@@ -201,25 +209,33 @@ namespace JpegProp
 
             try
             {
-                imgProxy.SetPropertyItem(SetPropertyValue(imgProxy.GetPropertyItem(0x0320), pTitle));
+                propItem = propItems.FirstOrDefault();
+                propItem.Id = 0x0320;
+                imgProxy.SetPropertyItem(SetPropertyValue(propItem, pTitle));
             }
             catch { }
 
             try
             {
-                imgProxy.SetPropertyItem(SetPropertyValue(imgProxy.GetPropertyItem(0x503B), pCopyright));
+                propItem = propItems.FirstOrDefault();
+                propItem.Id = 0x503B;
+                imgProxy.SetPropertyItem(SetPropertyValue(propItem, pCopyright));
             }
             catch { }
 
             try
             {
-                imgProxy.SetPropertyItem(SetPropertyValue(imgProxy.GetPropertyItem(0x9286), pComment));
+                propItem = propItems.FirstOrDefault();
+                propItem.Id = 0x9286;
+                imgProxy.SetPropertyItem(SetPropertyValue(propItem, pComment));
             }
             catch { }
 
             try
             {
-                imgProxy.SetPropertyItem(SetPropertyValue(imgProxy.GetPropertyItem(0x013B), pAuthor));
+                propItem = propItems.FirstOrDefault();
+                propItem.Id = 0x013B;
+                imgProxy.SetPropertyItem(SetPropertyValue(propItem, pAuthor));
             }
             catch { }
 
@@ -233,14 +249,14 @@ namespace JpegProp
             try
             {
                 // Saving to the same path works only because the source image was disposed at the
-                // top of this method.
-                imgProxy.Save(pFileName);
-                imgProxy.Dispose();
+                // top of this method. The copy is a memory bitmap, so the format is given.
+                imgProxy.Save(pFileName, System.Drawing.Imaging.ImageFormat.Jpeg);
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
             }
+            imgProxy.Dispose();
         }
 
 
