@@ -20,8 +20,8 @@ namespace JpegProp
 
         string pDesc, pTitle, pKeywords, pCopyright, pComment, pAuthor;
         /// <summary>
-        /// Stays at its default, DateTime.MinValue, when tag 306 is missing or does not parse.
-        /// SaveProperties then writes "0001:01:01 00:00:00".
+        /// Stays at its default, DateTime.MinValue, when tag 36867 is missing or does not parse.
+        /// SaveProperties then writes no date.
         /// </summary>
         DateTime pOriginDateTime;
         string pSize;// изображения
@@ -32,7 +32,7 @@ namespace JpegProp
         string pFileName;
         /// <summary>
         /// These hold decimal degrees built from the three rationals of GPS tags 2 and 4. They are
-        /// 0 when the tag is absent.
+        /// 0 when the tag is absent, and SaveProperties then writes no tag.
         /// </summary>
         float pGPSLatitude;
         float pGPSLongitude;
@@ -158,10 +158,11 @@ namespace JpegProp
             // Reading happens in two passes. WPF metadata queries read IPTC and the Windows
             // metadata properties, then System.Drawing reads EXIF tags by number. Each read has
             // its own try, so a missing tag leaves only that one field unset.
+            FileStream inStream = null;
             try
             {
                 string inFile = fName;
-                FileStream inStream = System.IO.File.Open(inFile, System.IO.FileMode.Open,
+                inStream = System.IO.File.Open(inFile, System.IO.FileMode.Open,
                             System.IO.FileAccess.Read, System.IO.FileShare.Read);
 
                 System.Windows.Media.Imaging.BitmapDecoder read_decoder =
@@ -253,6 +254,8 @@ namespace JpegProp
             }
             catch (Exception IdProp)
             {
+                if (inStream != null)
+                    inStream.Close();
                 System.Windows.Forms.MessageBox.Show(IdProp.Message);
             }
             try
@@ -263,14 +266,14 @@ namespace JpegProp
             catch { }
             try
             {
-                // Получение даты съемки по тегу 306 (DateTime)
+                // Получение даты съемки по тегу 36867 (DateTimeOriginal)
                 System.Globalization.CultureInfo invCulture = System.Globalization.CultureInfo.InvariantCulture;
 
                 // Substring(0, 19) drops the NUL. The one-letter day, hour, minute and second
                 // fields accept one or two digits. A value shorter than 19 characters throws, and
                 // the date stays unchanged.
                 pOriginDateTime = DateTime.ParseExact(
-                    ((string)GetPropertyValue(imgProxy.GetPropertyItem(306))).Substring(0, 19),
+                    ((string)GetPropertyValue(imgProxy.GetPropertyItem(36867))).Substring(0, 19),
                     "yyyy:MM:d H:m:s", invCulture);
             }
             catch { }
@@ -285,7 +288,7 @@ namespace JpegProp
             try
             {
                 // If the tag has a type other than 1, 2 or 5, the result is just "f/".
-                pAperture = "f/" + GetPropertyValue(imgProxy.GetPropertyItem(37378)).ToString();
+                pAperture = "f/" + GetPropertyValue(imgProxy.GetPropertyItem(33437)).ToString();
             }
             catch { }
             try
@@ -514,13 +517,13 @@ namespace JpegProp
 
                 // GetTempFileName creates an empty file, which is why FileMode.Open succeeds.
                 string tempFilePath = System.IO.Path.GetTempFileName();
-                FileStream tempFS = System.IO.File.Open(tempFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Write,System.IO.FileShare.Read);
-                encoder.Save(tempFS);
-                tempFS.Close();
+                using (FileStream tempFS = System.IO.File.Open(tempFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Write,System.IO.FileShare.Read))
+                    encoder.Save(tempFS);
 
                 // Closed after encoder.Save and before File.Copy overwrites the same file.
                 FileStr.Close();
                 System.IO.File.Copy(tempFilePath, this.pFileName, true);
+                System.IO.File.Delete(tempFilePath);
             }
             catch (Exception e)
             {
@@ -536,22 +539,28 @@ namespace JpegProp
                 // Reloads the file just written, so the second pass keeps the new text fields.
                 imgProxy = System.Drawing.Image.FromFile(pFileName);
             }
-            catch { }
+            catch (Exception e)
+            {
+                System.Windows.Forms.MessageBox.Show(e.Message);
+                return;
+            }
             try
             {
-                // Written as 20 ASCII bytes. A date that never loaded writes "0001:01:01
-                // 00:00:00".
-                imgProxy.SetPropertyItem(SetPropertyValue(this.pOriginDateTime.ToString("yyyy:MM:dd HH:mm:ss"), 2, 306));
+                // Written as 20 ASCII bytes. A date that never loaded is not written.
+                if (this.pOriginDateTime != DateTime.MinValue)
+                    imgProxy.SetPropertyItem(SetPropertyValue(this.pOriginDateTime.ToString("yyyy:MM:dd HH:mm:ss"), 2, 36867));
             }
             catch { }
             try
             {
-                imgProxy.SetPropertyItem(SetGPSPropertyValue(this.pGPSLatitude, 5, 2));
+                if (this.pGPSLatitude != 0)
+                    imgProxy.SetPropertyItem(SetGPSPropertyValue(this.pGPSLatitude, 5, 2));
             }
             catch { }
             try
             {
-                imgProxy.SetPropertyItem(SetGPSPropertyValue(this.pGPSLongitude, 5, 4));
+                if (this.pGPSLongitude != 0)
+                    imgProxy.SetPropertyItem(SetGPSPropertyValue(this.pGPSLongitude, 5, 4));
             }
             catch { }
 
@@ -613,7 +622,7 @@ namespace JpegProp
         }
 
         /// <summary>
-        /// SaveProperties writes this back as EXIF tag 306.
+        /// SaveProperties writes this back as EXIF tag 36867.
         /// </summary>
         [Category("Параметры съемки"), DisplayName("Дата"), Description("Дата и время съемки")]
         public DateTime OriginalDate

@@ -40,9 +40,10 @@ namespace JpegProp
             // A null value shows an empty box, and the result is then "" instead of null.
             txt.Text = value as string;
             // DropDownControl blocks until the drop-down closes, so txt.Text holds the edited
-            // value afterwards.
+            // value afterwards, and the text box can then be disposed.
             _editorService.DropDownControl(txt);
-            return txt.Text;
+            using (txt)
+                return txt.Text;
         }
     }
 }    
