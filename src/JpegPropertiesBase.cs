@@ -143,16 +143,14 @@ namespace JpegProp
             try
             {
                 // Degrees, minutes and seconds are three rationals; south and west are negative.
-                propItem = imgProxy.GetPropertyItem(0x0002);
-                this.pGPSLatitude = (float)(PropertyToDouble(propItem.Value) + PropertyToDouble(propItem.Value.Skip(8).ToArray()) / 60 + PropertyToDouble(propItem.Value.Skip(16).ToArray()) / 3600);
+                this.pGPSLatitude = (float)PropertyToDegrees(imgProxy.GetPropertyItem(0x0002).Value);
                 if (imgProxy.GetPropertyItem(0x0001).Value[0] == 'S') this.pGPSLatitude = -this.pGPSLatitude;
             }
             catch { }
 
             try
             {
-                propItem = imgProxy.GetPropertyItem(0x0004);
-                this.pGPSLongitude = (float)(PropertyToDouble(propItem.Value) + PropertyToDouble(propItem.Value.Skip(8).ToArray()) / 60 + PropertyToDouble(propItem.Value.Skip(16).ToArray()) / 3600);
+                this.pGPSLongitude = (float)PropertyToDegrees(imgProxy.GetPropertyItem(0x0004).Value);
                 if (imgProxy.GetPropertyItem(0x0003).Value[0] == 'W') this.pGPSLongitude = -this.pGPSLongitude;
             }
             catch { }
@@ -369,6 +367,14 @@ namespace JpegProp
             Double nActValue = (double)BitConverter.ToUInt32(bt, 0);
             Double nLowValue = (double)BitConverter.ToUInt32(bt, 4);
             return nActValue / nLowValue;
+        }
+
+        /// <summary>
+        /// Degrees, minutes and seconds, three rationals of 8 bytes each, as decimal degrees.
+        /// </summary>
+        private double PropertyToDegrees(byte[] bt)
+        {
+            return PropertyToDouble(bt) + PropertyToDouble(bt.Skip(8).ToArray()) / 60 + PropertyToDouble(bt.Skip(16).ToArray()) / 3600;
         }
 
 
