@@ -60,12 +60,11 @@ namespace JpegProp
             // Dispose when the image never loaded. This message box catches that.
             try
             {
-                string inFile = fName;
-                LoadProperties(inFile);
+                LoadProperties(fName);
             }
-            catch (Exception IdProp)
+            catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(IdProp.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
         }
         #endregion
@@ -161,8 +160,7 @@ namespace JpegProp
             FileStream inStream = null;
             try
             {
-                string inFile = fName;
-                inStream = System.IO.File.Open(inFile, System.IO.FileMode.Open,
+                inStream = System.IO.File.Open(fName, System.IO.FileMode.Open,
                             System.IO.FileAccess.Read, System.IO.FileShare.Read);
 
                 System.Windows.Media.Imaging.BitmapDecoder read_decoder =
@@ -249,14 +247,14 @@ namespace JpegProp
                 
                 inStream.Close();
                 // Загрузка картинки
-                imgProxy = System.Drawing.Image.FromFile(inFile);
+                imgProxy = System.Drawing.Image.FromFile(fName);
 
             }
-            catch (Exception IdProp)
+            catch (Exception ex)
             {
                 if (inStream != null)
                     inStream.Close();
-                System.Windows.Forms.MessageBox.Show(IdProp.Message);
+                System.Windows.Forms.MessageBox.Show(ex.Message);
             }
             try
             {
@@ -282,7 +280,7 @@ namespace JpegProp
                 // Megapixels use 1024 x 1024 and integer division: 4000 x 3000 gives 12000000 /
                 // 1048576 = 11, shown as "11 Мпикс".
                 pSize = imgProxy.Width.ToString() + " x " + imgProxy.Height.ToString() +
-                     " (" + Convert.ToInt32(imgProxy.Height.ToString()) * Convert.ToInt32(imgProxy.Width.ToString()) / 1024 / 1024 + " Мпикс)";
+                     " (" + imgProxy.Height * imgProxy.Width / 1024 / 1024 + " Мпикс)";
             }
             catch { }
             try
@@ -349,7 +347,7 @@ namespace JpegProp
                     prop.Id = id;
                     prop.Type = 1;
                     prop.Value = System.Text.Encoding.Unicode.GetBytes(t);
-                    prop.Len = System.Text.Encoding.Unicode.GetBytes(t).Length;
+                    prop.Len = prop.Value.Length;
                     break;
 
                  case 2:            // String type
@@ -361,10 +359,10 @@ namespace JpegProp
                      prop.Id = id;
                      prop.Type = 2;
                      prop.Value = System.Text.Encoding.ASCII.GetBytes(t);
-                     prop.Len = System.Text.Encoding.ASCII.GetBytes(t).Length;
+                     prop.Len = prop.Value.Length;
                      break;
 
-                 case 5:            // .Reтип свойства
+                 case 5:            // Rational type
                      prop.Id = id;
                      prop.Type = 5;
                      byte[] rational = new byte[8];
@@ -372,10 +370,10 @@ namespace JpegProp
                      // Stored as value x 10000 over 10000, truncated: 2.8 becomes 28000/10000, and
                      // 0.00004 becomes 0/10000. Convert.ToUInt32 throws for negative values and
                      // for values above about 429496.
-                     float i_val = (float)System.Math.Truncate(val * 10000);
-                     float i_val1 = 10000;
-                     System.BitConverter.GetBytes(Convert.ToUInt32(i_val)).CopyTo(rational, 0);
-                     System.BitConverter.GetBytes(Convert.ToUInt32(i_val1)).CopyTo(rational, 4);
+                     float numerator = (float)System.Math.Truncate(val * 10000);
+                     float denominator = 10000;
+                     System.BitConverter.GetBytes(Convert.ToUInt32(numerator)).CopyTo(rational, 0);
+                     System.BitConverter.GetBytes(Convert.ToUInt32(denominator)).CopyTo(rational, 4);
                      prop.Value = rational;
                      prop.Len = rational.Length;
                      break;
@@ -407,26 +405,26 @@ namespace JpegProp
                         byte[] rational = new byte[24];
                         float val = (float)obj;
                         float deg, min, sec;
-                        float i_val;
-                        float i_val1;
+                        float numerator;
+                        float denominator;
 
                         deg = (float)System.Math.Truncate(val);
                         min = (float)System.Math.Truncate((val - deg) * 60);
                         sec = (val - deg - min / 60) * 3600;
-                        i_val = deg;
-                        i_val1 = 1;
-                        System.BitConverter.GetBytes(Convert.ToUInt32(i_val)).CopyTo(rational, 0);
-                        System.BitConverter.GetBytes(Convert.ToUInt32(i_val1)).CopyTo(rational, 4);
+                        numerator = deg;
+                        denominator = 1;
+                        System.BitConverter.GetBytes(Convert.ToUInt32(numerator)).CopyTo(rational, 0);
+                        System.BitConverter.GetBytes(Convert.ToUInt32(denominator)).CopyTo(rational, 4);
 
-                        i_val = min;
-                        i_val1 = 1;
-                        System.BitConverter.GetBytes(Convert.ToUInt32(i_val)).CopyTo(rational, 8);
-                        System.BitConverter.GetBytes(Convert.ToUInt32(i_val1)).CopyTo(rational, 12);
+                        numerator = min;
+                        denominator = 1;
+                        System.BitConverter.GetBytes(Convert.ToUInt32(numerator)).CopyTo(rational, 8);
+                        System.BitConverter.GetBytes(Convert.ToUInt32(denominator)).CopyTo(rational, 12);
 
-                        i_val = (float)System.Math.Truncate(sec * 1000);
-                        i_val1 = 1000;
-                        System.BitConverter.GetBytes(Convert.ToUInt32(i_val)).CopyTo(rational, 16);
-                        System.BitConverter.GetBytes(Convert.ToUInt32(i_val1)).CopyTo(rational, 20);
+                        numerator = (float)System.Math.Truncate(sec * 1000);
+                        denominator = 1000;
+                        System.BitConverter.GetBytes(Convert.ToUInt32(numerator)).CopyTo(rational, 16);
+                        System.BitConverter.GetBytes(Convert.ToUInt32(denominator)).CopyTo(rational, 20);
 
                         prop.Value = rational;
                         prop.Len = rational.Length;
