@@ -96,8 +96,6 @@ namespace JpegProp
             }
             catch { }
 
-            System.Drawing.Imaging.PropertyItem propItem;
-
             try
             {
                 // The shooting date is tag 0x9003, DateTimeOriginal. EXIF dates are ASCII
@@ -110,7 +108,7 @@ namespace JpegProp
             {
                 // Megapixels use 1024*1024, so 6000 x 4000 gives 24000000 / 1048576 = "22.89",
                 // formatted in the current culture.
-                this.pSize = imgProxy.Width.ToString() + " x " + imgProxy.Height.ToString() + " (" + ((double)imgProxy.Width * (double)imgProxy.Height / 1024 / 1024).ToString("F") + " Мпикс)";
+                this.pSize = imgProxy.Width.ToString() + " x " + imgProxy.Height.ToString() + " (" + ((double)imgProxy.Width * imgProxy.Height / 1024 / 1024).ToString("F") + " Мпикс)";
             }
             catch { }
 
@@ -134,9 +132,8 @@ namespace JpegProp
 
             try
             {
-                propItem = imgProxy.GetPropertyItem(0x829A);
                 // This tag is read as a signed rational, unlike the unsigned reads above.
-                this.pExposureTime = ToRational(propItem.Value).ToString("G");
+                this.pExposureTime = ToRational(imgProxy.GetPropertyItem(0x829A).Value).ToString("G");
             }
             catch { }
 
@@ -364,9 +361,9 @@ namespace JpegProp
         /// </summary>
         private double PropertyToDouble(byte[] bt)
         {
-            Double nActValue = (double)BitConverter.ToUInt32(bt, 0);
-            Double nLowValue = (double)BitConverter.ToUInt32(bt, 4);
-            return nActValue / nLowValue;
+            double numerator = BitConverter.ToUInt32(bt, 0);
+            double denominator = BitConverter.ToUInt32(bt, 4);
+            return numerator / denominator;
         }
 
         /// <summary>
