@@ -49,7 +49,7 @@ namespace JpegProp
             set { this.pName = value; }
         }
         [Description("Адрес ftp-сервера в формате: ftp://yourdomain.ru/folder")]
-        [DisplayName("Адрес"), ]
+        [DisplayName("Адрес")]
         public string Address
         {
             get { return pFtpAddress; }
@@ -60,7 +60,7 @@ namespace JpegProp
                     Uri tempFtp = new Uri(value);
                     this.pFtpAddress = tempFtp.ToString();
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     this.pFtpAddress = Uri.UriSchemeFtp + "://" + value;
 
